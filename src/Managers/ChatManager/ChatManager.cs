@@ -25,7 +25,7 @@ namespace Game.Managers.ChatManager
         readonly ConnectionManager.ConnectionManager _connectionManager;
         readonly CameraManager.MainCamera _mainCamera;
         readonly SettingsManager.SettingsManager _settingsManager;
-        readonly UIChatMessage.UIChatMessageManager _uiChatMessageManager;
+        readonly UIChatMessageManager _uiChatMessageManager;
 
         public ChatManager(ConnectionManager.ConnectionManager connectionManager, UIChatMessageManager uiChatMessageManager, MainCamera camera, SettingsManager.SettingsManager settingsManager)
         {

@@ -1,0 +1,123 @@
+/*
+ * The wire format shared with the game server: each message is its type as a varint followed by
+ * the protobuf encoding of its content. Decode picks the parser registered for the type.
+ */
+using System.Collections.Generic;
+using System.IO;
+using Google.Protobuf;
+
+namespace ServerDefinitions
+{
+    public enum MessageType
+    {
+        PackedMessage,
+        Authorized,
+        LoggedOut,
+        PlayerSpawn,
+        PlayerDespawn,
+        ChatMessage,
+        ChatMessageInput,
+        TeamChatMessageInput,
+        InputCheatMessage,
+        CoinsUpdated,
+        ReplicateChildAdded,
+        ReplicateChildRemoved,
+        BorderControllerComponentRepl,
+        RPCCriticalDamage,
+        TeamCreate,
+        TeamJoin,
+        TeamLeave,
+        TeamKick,
+        TeamApprove,
+        TeamDecline,
+        TeamAdded,
+        TeamRemoved,
+        TeamJoinStatus,
+        TeamMemberAdded,
+        TeamMemberRemoved,
+        TeamJoinRequestAdded,
+        TeamJoinRequestRemoved,
+        TeamChanged
+    }
+
+    public enum EntityType
+    {
+        Player,
+        Animal,
+        Building
+    }
+
+    public enum Badge
+    {
+        Leader,
+        Vip
+    }
+
+    public enum ItemType
+    {
+        Log,
+        Stone
+    }
+
+    public class NetworkMessage
+    {
+        public MessageType MessageType;
+        public IMessage Content;
+    }
+
+    public class MessageCodec
+    {
+        private readonly Dictionary<MessageType, MessageParser> _parsers = new Dictionary<MessageType, MessageParser>()
+        {
+            { MessageType.PackedMessage, global::PackedMessage.Parser },
+            { MessageType.Authorized, global::Authorized.Parser },
+            { MessageType.LoggedOut, global::LoggedOut.Parser },
+            { MessageType.PlayerSpawn, global::PlayerSpawn.Parser },
+            { MessageType.PlayerDespawn, global::PlayerDespawn.Parser },
+            { MessageType.ChatMessage, global::ChatMessage.Parser },
+            { MessageType.ChatMessageInput, global::ChatMessageInput.Parser },
+            { MessageType.TeamChatMessageInput, global::TeamChatMessageInput.Parser },
+            { MessageType.InputCheatMessage, global::InputCheatMessage.Parser },
+            { MessageType.CoinsUpdated, global::CoinsUpdated.Parser },
+            { MessageType.ReplicateChildAdded, global::ReplicateChildAdded.Parser },
+            { MessageType.ReplicateChildRemoved, global::ReplicateChildRemoved.Parser },
+            { MessageType.BorderControllerComponentRepl, global::BorderControllerComponentRepl.Parser },
+            { MessageType.RPCCriticalDamage, global::RPCCriticalDamage.Parser },
+            { MessageType.TeamCreate, TeamCreate.Parser },
+            { MessageType.TeamJoin, TeamTarget.Parser },
+            { MessageType.TeamLeave, TeamTarget.Parser },
+            { MessageType.TeamKick, TeamTarget.Parser },
+            { MessageType.TeamApprove, TeamTarget.Parser },
+            { MessageType.TeamDecline, TeamTarget.Parser },
+            { MessageType.TeamAdded, TeamEntry.Parser },
+            { MessageType.TeamRemoved, TeamTarget.Parser },
+            { MessageType.TeamJoinStatus, global::TeamJoinStatus.Parser },
+            { MessageType.TeamMemberAdded, TeamEntry.Parser },
+            { MessageType.TeamMemberRemoved, TeamTarget.Parser },
+            { MessageType.TeamJoinRequestAdded, TeamEntry.Parser },
+            { MessageType.TeamJoinRequestRemoved, TeamTarget.Parser },
+            { MessageType.TeamChanged, global::TeamChanged.Parser }
+        };
+
+        public byte[] Encode(MessageType type, IMessage content, MemoryStream memoryStream, CodedOutputStream codedOutputStream)
+        {
+            codedOutputStream.WriteUInt32((uint)type);
+            content.WriteTo(codedOutputStream);
+            codedOutputStream.Flush();
+            return memoryStream.ToArray();
+        }
+
+        public NetworkMessage Decode(byte[] bytes)
+        {
+            return Decode(bytes, 0, bytes.Length);
+        }
+
+        public NetworkMessage Decode(byte[] bytes, int offset, int length)
+        {
+            var input = new CodedInputStream(bytes, offset, length);
+            var type = (MessageType)input.ReadUInt32();
+            var content = _parsers[type].ParseFrom(input);
+            return new NetworkMessage() { MessageType = type, Content = content };
+        }
+    }
+}
