@@ -32,9 +32,9 @@ namespace Game.Helpers {
 			if (_count != 0) {
 				_timeout -= dt;
 				if (_timeout <= 0) {
-					// With max 0.2 and a timeout of -0.05, this sets 0.25, so the next period
-					// grows by the overshoot.
-					_timeout = _maxTimeout - _timeout;
+					// With max 0.2 and a timeout of -0.05, this sets 0.15, so the overshoot
+					// is carried into the next period.
+					_timeout = _maxTimeout + _timeout;
 					if (_count > 0) {
 						_count--;
 					}

@@ -25,7 +25,7 @@ namespace Game.Managers.CameraManager
             // The night renderer is added as a new component on the first child of the main camera
             // prefab, which must exist and carry a Camera.
             Container.BindInterfacesAndSelfTo<CameraNightRenderer>().FromNewComponentOn(
-             x => x.Container.Resolve<MainCamera>().GetView().transform.GetChild(0).gameObject).AsSingle();
+             x => x.Container.Resolve<MainCamera>().GetView().transform.GetChild(0).gameObject).AsSingle().NonLazy();
         }
     }
 }

@@ -98,7 +98,7 @@ namespace Game.Managers.ConnectionManager {
       string directAddress = null;
 
       string advert_url = "https://announcement.gameserver.example/";
-      string advert_mirror_url = "https://announcement.gameserver.example/";
+      string advert_mirror_url = "http://announcement.gameserver.example/";
       // SslDetector picks the URL. The nested coroutine runs to completion before this one ends.
       using (UnityWebRequest dataRequest = UnityWebRequest.Get(SslDetector.IsSecureConnection() ? advert_url : advert_mirror_url)) {
         yield return dataRequest.SendWebRequest();
@@ -149,9 +149,9 @@ namespace Game.Managers.ConnectionManager {
     public ServerInfo GetBestServer() {
       Assert.That(_isReady);
 
-      // Servers that are not full are ordered by lowest ping, with random values breaking equal
-      // pings. When every server is full, the first server in the list is used.
-      ServerInfo result = _servers.Where(x => x.ConnectionsLimit > x.ClientCount).OrderBy(x => x.Ping).ThenBy(x => UnityEngine.Random.value).ThenBy(x => -GetServerPriority(x))
+      // Servers that are not full are ordered by lowest ping, then by highest priority, with random
+      // values breaking the remaining ties. When every server is full, the first server is used.
+      ServerInfo result = _servers.Where(x => x.ConnectionsLimit > x.ClientCount).OrderBy(x => x.Ping).ThenBy(x => -GetServerPriority(x)).ThenBy(x => UnityEngine.Random.value)
        .FirstOrDefault() ?? _servers.FirstOrDefault();
 
       if (result == null) result = _servers[0];
