@@ -24,16 +24,17 @@ namespace Example
             var context = SceneBuilder.Build();
             context.Container.Resolve<SignalBus>().Subscribe<CoinsUpdatedSignal>(s => Console.WriteLine("Coins: " + s.Coins));
 
+            var chat = context.Container.Resolve<ChatManager>();
+            // Standard input is read on its own thread; a null line marks its end.
             var lines = new ConcurrentQueue<string>();
-            var inputClosed = false;
             new Thread(() =>
             {
                 string line;
-                while ((line = Console.ReadLine()) != null)
+                do
                 {
+                    line = Console.ReadLine();
                     lines.Enqueue(line);
-                }
-                inputClosed = true;
+                } while (line != null);
             }) { IsBackground = true }.Start();
 
             var shown = new Dictionary<TextMeshProUGUI, string>();
@@ -41,13 +42,16 @@ namespace Example
             var closedAt = -1.0;
             for (var frame = 1; closedAt < 0 || clock.Elapsed.TotalSeconds < closedAt + 3; frame++)
             {
-                if (closedAt < 0 && inputClosed && lines.IsEmpty)
-                {
-                    closedAt = clock.Elapsed.TotalSeconds;
-                }
                 while (lines.TryDequeue(out var line))
                 {
-                    context.Container.Resolve<ChatManager>().SendTextMessage(line);
+                    if (line == null)
+                    {
+                        closedAt = clock.Elapsed.TotalSeconds;
+                    }
+                    else
+                    {
+                        chat.SendTextMessage(line);
+                    }
                 }
                 Engine.Step(1f / 60f);
                 foreach (var text in UnityEngine.Object.FindObjectsOfType<TextMeshProUGUI>())
