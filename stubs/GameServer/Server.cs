@@ -27,6 +27,8 @@ namespace GameServer
         public bool FailAnnouncement;
         public bool FailMirror;
         public bool StatusFalse;
+        // Served instead of the one-server announcement when set; "PORT" stands for this server's port.
+        public string Announcement;
 
         private readonly MessageCodec _codec = new MessageCodec();
         private WebApplication _app;
@@ -92,6 +94,12 @@ namespace GameServer
             }
 
             context.Response.ContentType = "application/json";
+            if (Announcement != null)
+            {
+                await context.Response.WriteAsync(Announcement.Replace("PORT", _port.ToString()));
+                return;
+            }
+
             await context.Response.WriteAsync(JsonSerializer.Serialize(new
             {
                 status = !StatusFalse,
