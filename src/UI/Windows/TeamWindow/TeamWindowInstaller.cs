@@ -46,10 +46,10 @@ namespace Game.UI.Windows.TeamWindow
       // Both lists resolve TeamWindow first and take the component from its children, so they must
       // live inside the window prefab.
       Container.BindInterfacesAndSelfTo<UITeamList>().FromResolveGetter<TeamWindow, UITeamList>(x =>
-        x.gameObject.GetComponentInChildren<UITeamList>()).AsSingle();
+        x.gameObject.GetComponentInChildren<UITeamList>(true)).AsSingle();
 
       Container.BindInterfacesAndSelfTo<UIMemberList>().FromResolveGetter<TeamWindow, UIMemberList>(x =>
-        x.gameObject.GetComponentInChildren<UIMemberList>()).AsSingle();
+        x.gameObject.GetComponentInChildren<UIMemberList>(true)).AsSingle();
 
       // Each Create call spawns a row prefab and passes the Team into the row's Construct. The
       // child path must match the list prefab, since Transform.Find returns null when it is

@@ -19,8 +19,8 @@ namespace Game.UI.Windows.TeamWindow
 {
   public class UIJoinRequestManager : MonoBehaviour, IWindow
   {
-    private readonly Dictionary<ulong, TeamManager.JoinRequest> _joinQueue =
-      new Dictionary<ulong, TeamManager.JoinRequest>();
+    private readonly OrderedDictionary<ulong, TeamManager.JoinRequest> _joinQueue =
+      new OrderedDictionary<ulong, TeamManager.JoinRequest>();
 
     [SerializeField] private Button _approveButton;
 
@@ -117,8 +117,7 @@ namespace Game.UI.Windows.TeamWindow
         Hide();
         if (_joinQueue.Count > 0)
         {
-          // Dictionary key order is not guaranteed, so the next request shown is whichever key
-          // enumerates first.
+          // Keys keep their arrival order, so the oldest waiting request is shown next.
           ShowRequest(_joinQueue.Keys.First());
         }
       }
