@@ -177,6 +177,7 @@ namespace Example
             var members = Node("MemberList", window, typeof(RectTransform), typeof(UIMemberList)).GetComponent<UIMemberList>();
             Set(members, "_leaveButton", Button("Leave", members.gameObject));
             ScrollContent(members.gameObject);
+            window.SetActive(false);
             return window;
         }
 

@@ -57,7 +57,7 @@ namespace Tests
             var teams = Get<UITeamList>();
             var members = Get<UIMemberList>();
             var button = Find<Button>("TeamWindowButton");
-            window.Hide();
+            Assert.False(window.IsShowing());
             windows.Show<InventoryView>();
             windows.Show<BuildingWindow>();
             windows.Show<CraftWindow>();
@@ -70,6 +70,7 @@ namespace Tests
                 || windows.GetWindow<CraftWindow>().IsShowing() || windows.GetWindow<ShopWindow>().IsShowing()
                 || windows.GetWindow<MapWindow>().IsShowing());
             Assert.True(teams.gameObject.activeSelf);
+            Assert.False(members.gameObject.activeSelf);
 
             CreateTeam("  ");
             Cheat("team Blue");
@@ -126,6 +127,7 @@ namespace Tests
             var popup = Get<UIGameLayout>().GetComponentInChildren<UIJoinRequestManager>(true);
             var members = Get<UIMemberList>();
             var name = popup.transform.Find("Name").GetComponent<TextMeshProUGUI>();
+            Find<Button>("TeamWindowButton").onClick.Invoke();
             CreateTeam("Red");
             Cheat("joinrequest Ann");
             Cheat("joinrequest Bob");
