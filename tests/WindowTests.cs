@@ -132,6 +132,8 @@ namespace Tests
             Cheat("joinrequest Ann");
             Cheat("joinrequest Bob");
             Cheat("joinrequest Cid");
+            Cheat("joinrequest Dan");
+            Cheat("team Blue");
             Sync(7);
             Assert.True(popup.IsShowing());
             Assert.Equal("Ann", name.text);
@@ -140,15 +142,28 @@ namespace Tests
             Assert.Equal("Bob", name.text);
             Child(popup, "Decline").onClick.Invoke();
             Assert.Equal("Cid", name.text);
+            Child(popup, "Approve").onClick.Invoke();
             Sync(8);
-            Assert.Equal(new[] { "Player", "Ann" }, Names(members));
+            Assert.Equal(new[] { "Player", "Ann", "Cid" }, Names(members));
             Assert.True(Rows(members)[1].Find("Kick").gameObject.activeSelf);
 
             Rows(members)[1].Find("Kick").GetComponent<Button>().onClick.Invoke();
-            StepUntil(() => Rows(members).Length == 1);
+            StepUntil(() => Rows(members).Length == 2);
             Child(members, "Leave").onClick.Invoke();
             StepUntil(() => !Get<TeamManager>().IsInTeam());
+            Sync(9);
             Assert.False(popup.IsShowing());
+            Assert.Empty(Rows(members));
+
+            // Blue has no members but the player; Red kept Cid when the player left it.
+            var teams = Get<UITeamList>();
+            Rows(teams)[1].Find("Join").GetComponent<Button>().onClick.Invoke();
+            Sync(10);
+            Assert.Equal(new[] { "Player" }, Names(members));
+            Child(members, "Leave").onClick.Invoke();
+            Rows(teams)[0].Find("Join").GetComponent<Button>().onClick.Invoke();
+            Sync(11);
+            Assert.Equal(new[] { "Cid", "Player" }, Names(members));
         }
 
         [Fact]

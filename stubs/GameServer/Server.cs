@@ -134,6 +134,7 @@ namespace GameServer
             private readonly ulong _player = 1;
             private ulong _nextId = 2;
             private ulong _team;
+            private readonly Dictionary<ulong, List<TeamEntry>> _members = new Dictionary<ulong, List<TeamEntry>>();
 
             public Session(Server server, Socket socket)
             {
@@ -209,31 +210,43 @@ namespace GameServer
                         _team = _nextId++;
                         await Send(MessageType.TeamAdded, new TeamEntry { Id = _team, Name = ((TeamCreate)message.Content).Name });
                         await Send(MessageType.TeamChanged, new TeamChanged { TeamId = _team, IsAdmin = true });
-                        await Send(MessageType.TeamMemberAdded, new TeamEntry { Id = _player, Name = "Player" });
+                        _members[_team] = new List<TeamEntry> { new TeamEntry { Id = _player, Name = "Player" } };
+                        await Send(MessageType.TeamMemberAdded, _members[_team][0]);
                         break;
                     case MessageType.TeamJoin:
                         _team = target;
                         await Send(MessageType.TeamChanged, new TeamChanged { TeamId = _team, IsAdmin = false });
-                        await Send(MessageType.TeamMemberAdded, new TeamEntry { Id = _player, Name = "Player" });
+                        Members().Add(new TeamEntry { Id = _player, Name = "Player" });
+                        foreach (var member in Members()) await Send(MessageType.TeamMemberAdded, member);
                         break;
                     case MessageType.TeamLeave:
+                        foreach (var member in Members()) await Send(MessageType.TeamMemberRemoved, new TeamTarget { Id = member.Id });
+                        Members().RemoveAll(member => member.Id == _player);
                         _team = 0;
-                        await Send(MessageType.TeamMemberRemoved, new TeamTarget { Id = _player });
                         await Send(MessageType.TeamChanged, new TeamChanged { TeamId = 0, IsAdmin = false });
                         break;
                     case MessageType.TeamKick:
+                        Members().RemoveAll(member => member.Id == target);
                         await Send(MessageType.TeamMemberRemoved, new TeamTarget { Id = target });
                         break;
                     case MessageType.TeamApprove:
                         _joinRequests.Remove(target, out string name);
                         await Send(MessageType.TeamJoinRequestRemoved, new TeamTarget { Id = target });
-                        await Send(MessageType.TeamMemberAdded, new TeamEntry { Id = target, Name = name ?? "" });
+                        Members().Add(new TeamEntry { Id = target, Name = name ?? "" });
+                        await Send(MessageType.TeamMemberAdded, Members()[^1]);
                         break;
                     case MessageType.TeamDecline:
                         _joinRequests.Remove(target);
                         await Send(MessageType.TeamJoinRequestRemoved, new TeamTarget { Id = target });
                         break;
                 }
+            }
+
+            // The members of the player's team, in the order they joined.
+            private List<TeamEntry> Members()
+            {
+                if (!_members.TryGetValue(_team, out var members)) _members[_team] = members = new List<TeamEntry>();
+                return members;
             }
 
             private async Task Cheat(string command)
