@@ -153,15 +153,26 @@ namespace Tests
         }
 
         [Fact]
-        public void BuildingCursorProjectsTheWorldPointOntoItsCanvasAndShowsAndHides()
+        public void BuildingCursorProjectsTheWorldPointOntoTheScreenSizedCanvasAndShowsAndHides()
         {
+            Play();
+            StepUntil(() => Get<EntityManager>().PlayerEntity != null);
+            Get<EntityManager>().PlayerEntity.GetTransform().position = new Vector3(2f, 3f, 0f);
+            Input.mousePosition = new Vector3(Screen.width / 2f + 20f, Screen.height / 2f, 0f);
+            Step();
+            Assert.Equal(new Vector3(4f, 3f, -10f), MainView.transform.position);
             var cursor = Get<UIBuildingCursor>();
-            ((RectTransform)cursor.transform.parent).sizeDelta = new Vector2(1920f, 1080f);
-            MainView.transform.position = new Vector3(1f, 1f, -10f);
+            var rect = (RectTransform)cursor.transform;
 
             cursor.UpdatePosition(new Vector2(6f, 4f));
-            Assert.Equal(360f, ((RectTransform)cursor.transform).anchoredPosition.x, 3);
-            Assert.Equal(216f, ((RectTransform)cursor.transform).anchoredPosition.y, 3);
+            Near(new Vector2(144f, 72f), rect.anchoredPosition);
+            cursor.UpdatePosition(new Vector2(-1f, -2f));
+            Near(new Vector2(-360f, -360f), rect.anchoredPosition);
+
+            Screen.width = 1280;
+            Screen.height = 720;
+            Step();
+            Assert.Equal(new Vector2(1280f, 720f), ((RectTransform)rect.parent).sizeDelta);
 
             cursor.Hide();
             Assert.False(cursor.IsShowing());

@@ -141,11 +141,15 @@ namespace Tests
         {
             Play();
             StepUntil(() => Get<EntityManager>().GetById(1) != null);
+            Get<EntityManager>().GetById(1).GetTransform().position = new Vector3(2f, 3f, 0f);
+            Input.mousePosition = new Vector3(Screen.width / 2f + 20f, Screen.height / 2f, 0f);
+            Step();
             Send("/cmd crit");
             StepUntil(() => Object.FindObjectsOfType<UICriticalDamage>().Any());
             var label = Find<UICriticalDamage>();
             var rect = label.GetRectTransform();
             var start = rect.anchoredPosition.y;
+            Near(new Vector2(-144f, 0f), rect.anchoredPosition);
             Assert.Equal("Critical!", label.GetComponent<TextMeshProUGUI>().text);
             Assert.Equal("Critical", label.transform.parent.name);
 

@@ -25,11 +25,12 @@ namespace Tests
 {
     public class InterfaceTests : Scene
     {
-        // An entity whose health position (half a unit below it) is the centre of the main camera's view.
-        private Entity EntityAtViewCentre()
+        // An entity whose health position (half a unit below it) lies 2 right of and 1 above the centre of
+        // the main camera's view: (144, 72) on the 1920 by 1080 canvas at the default zoom.
+        private Entity EntityNearTheViewCentre()
         {
             var entity = new GameObject("Entity", typeof(Entity)).GetComponent<Entity>();
-            entity.transform.position = Get<MainCamera>().GetView().transform.position + Vector3.up * 0.5f;
+            entity.transform.position = Get<MainCamera>().GetView().transform.position + new Vector3(2f, 1.5f, 0f);
             return entity;
         }
 
@@ -56,17 +57,17 @@ namespace Tests
         [Fact]
         public void BadgeContainerFollowsItsEntityAndAddsFadesAndClearsPooledBadges()
         {
-            var entity = EntityAtViewCentre();
+            var entity = EntityNearTheViewCentre();
             var container = Get<UIBadgeContainer.Factory>().Create(entity);
             var rect = container.GetComponent<RectTransform>();
             Assert.Equal("UIBadges", container.transform.parent.name);
             container.AddBadge(Badge.Leader);
             container.AddBadge(Badge.Vip);
             Step();
-            Assert.Equal(new Vector2(0, -40), rect.anchoredPosition);
+            Near(new Vector2(144, 32), rect.anchoredPosition);
             entity.transform.position += new Vector3(1, 0, 0);
             Step();
-            Assert.True(rect.anchoredPosition.x > 0);
+            Near(new Vector2(216, 32), rect.anchoredPosition);
 
             var badges = container.GetComponentsInChildren<UIBadge>();
             Assert.Equal(new[] { "leader", "vip" }, badges.Select(b => b.GetComponent<Image>().sprite.name));
@@ -87,12 +88,12 @@ namespace Tests
             var pool = Get<UIConsume.Pool>();
             var health = Find<RectTransform>("UIHealth");
             Assert.Equal(5, health.childCount);
-            var consume = pool.Spawn(EntityAtViewCentre());
+            var consume = pool.Spawn(EntityNearTheViewCentre());
             Assert.Same(health, consume.transform.parent);
             var icon = consume.transform.Find("Icon").GetComponent<Image>();
             Assert.Equal("log", icon.sprite.name);
             Step();
-            Assert.Equal(Vector2.zero, consume.GetComponent<RectTransform>().anchoredPosition);
+            Near(new Vector2(144, 72), consume.GetComponent<RectTransform>().anchoredPosition);
 
             consume.SetProgress(0.25f);
             Assert.Equal(0.25f, consume.transform.Find("Fill").GetComponent<Image>().fillAmount);

@@ -72,6 +72,13 @@ namespace Tests
             }
         }
 
+        // Compares canvas positions to a thousandth of a unit.
+        protected static void Near(Vector2 expected, Vector2 actual)
+        {
+            Assert.Equal(expected.x, actual.x, 3);
+            Assert.Equal(expected.y, actual.y, 3);
+        }
+
         protected void Play() => StepUntil(() => Get<GameManager>().State == GameState.Gameplay);
 
         public void Dispose() => Engine.Reset();

@@ -20,12 +20,25 @@ namespace UnityEngine
         private static readonly string[] Names = { "Awake", "Start", "Update", "LateUpdate", "OnDestroy" };
         private const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        // One frame: Start (once), Update, coroutines, LateUpdate, then particle systems.
+        // One frame: root canvases take the screen's size, then Start (once), Update, coroutines, LateUpdate,
+        // then particle systems.
         public static void Step(float deltaTime)
         {
             Time.frameCount++;
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
+            foreach (var canvas in Live<Canvas>())
+            {
+                var above = canvas.transform.parent;
+                while (above != null && above.GetComponent<Canvas>() == null)
+                {
+                    above = above.parent;
+                }
+                if (above == null && canvas.transform is RectTransform rect)
+                {
+                    rect.sizeDelta = new Vector2(Screen.width, Screen.height);
+                }
+            }
             foreach (var m in Live<MonoBehaviour>().Where(m => !m.started))
             {
                 if (Runs(m))
