@@ -53,11 +53,7 @@ namespace Tests
         [Fact]
         public void FollowsThePlayerWithLookAheadCappedAndRoundedCoordinates()
         {
-            Play();
-            StepUntil(() => Get<EntityManager>().PlayerEntity != null);
-            Get<EntityManager>().PlayerEntity.GetTransform().position = new Vector3(1.23456f, 2.5f, 0f);
-            Input.mousePosition = new Vector3(Screen.width / 2f + 50f, Screen.height / 2f, 0f);
-            Step();
+            PlayWithThePlayerAt(new Vector3(1.23456f, 2.5f, 0f), 50f);
             Assert.Equal(new Vector3(4.23f, 2.5f, -10f), MainView.transform.position);
 
             Get<SettingsManager>().CameraMovement = false;
@@ -155,11 +151,7 @@ namespace Tests
         [Fact]
         public void BuildingCursorProjectsTheWorldPointOntoTheScreenSizedCanvasAndShowsAndHides()
         {
-            Play();
-            StepUntil(() => Get<EntityManager>().PlayerEntity != null);
-            Get<EntityManager>().PlayerEntity.GetTransform().position = new Vector3(2f, 3f, 0f);
-            Input.mousePosition = new Vector3(Screen.width / 2f + 20f, Screen.height / 2f, 0f);
-            Step();
+            PlayWithThePlayerAt(new Vector3(2f, 3f, 0f), 20f);
             Assert.Equal(new Vector3(4f, 3f, -10f), MainView.transform.position);
             var cursor = Get<UIBuildingCursor>();
             var rect = (RectTransform)cursor.transform;

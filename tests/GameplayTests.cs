@@ -4,7 +4,6 @@ using Game.Managers.ChatManager;
 using Game.Managers.ChildManager;
 using Game.Managers.CoinsManager;
 using Game.Managers.ConnectionManager;
-using Game.Managers.EntityManager;
 using Game.Managers.SettingsManager;
 using Game.UI.BorderWarning;
 using Game.UI.CriticalDamage;
@@ -139,11 +138,7 @@ namespace Tests
         [Fact]
         public void CriticalDamageShowsALocalizedLabelThatRisesAndIsDespawned()
         {
-            Play();
-            StepUntil(() => Get<EntityManager>().GetById(1) != null);
-            Get<EntityManager>().GetById(1).GetTransform().position = new Vector3(2f, 3f, 0f);
-            Input.mousePosition = new Vector3(Screen.width / 2f + 20f, Screen.height / 2f, 0f);
-            Step();
+            PlayWithThePlayerAt(new Vector3(2f, 3f, 0f), 20f);
             Send("/cmd crit");
             StepUntil(() => Object.FindObjectsOfType<UICriticalDamage>().Any());
             var label = Find<UICriticalDamage>();

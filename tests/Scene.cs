@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Http;
 using System.Threading;
 using Example;
+using Game.Managers.EntityManager;
 using Game.Managers.GameManager;
 using UnityEngine;
 using Xunit;
@@ -80,6 +81,17 @@ namespace Tests
         }
 
         protected void Play() => StepUntil(() => Get<GameManager>().State == GameState.Gameplay);
+
+        // Plays, puts the spawned player at the position and the mouse the given pixels right of the screen's
+        // centre, and steps a frame so the camera follows.
+        protected void PlayWithThePlayerAt(Vector3 position, float mouseRight)
+        {
+            Play();
+            StepUntil(() => Get<EntityManager>().PlayerEntity != null);
+            Get<EntityManager>().PlayerEntity.GetTransform().position = position;
+            Input.mousePosition = new Vector3(Screen.width / 2f + mouseRight, Screen.height / 2f, 0f);
+            Step();
+        }
 
         public void Dispose() => Engine.Reset();
     }
