@@ -68,22 +68,22 @@ namespace Tests
         {
             var coins = Get<CoinsManager>();
             var bus = Get<SignalBus>();
-            var ready = new List<bool>();
+            var ready = new List<string>();
             var balances = new List<int>();
-            bus.Subscribe<CoinsManagerReadySignal>(s => ready.Add(s.Flag));
+            bus.Subscribe<CoinsManagerReadySignal>(s => ready.Add(s.Flag + " " + coins.GetCoins()));
             bus.Subscribe<CoinsUpdatedSignal>(s => balances.Add(s.Coins));
             Assert.True(coins.IsReady());
 
             Play();
             StepUntil(() => balances.Count == 1);
-            Assert.Equal(new[] { false, true }, ready);
+            Assert.Equal(new[] { "False 0", "True 100" }, ready);
             Assert.Equal(100, coins.GetCoins());
 
             Send("/cmd coins 50");
             Send("/cmd logout");
             StepUntil(() => balances.Count == 3);
             Assert.Equal(new[] { 100, 50, 0 }, balances);
-            Assert.Equal(new[] { false, true, true, true }, ready);
+            Assert.Equal(new[] { "False 0", "True 100", "True 50", "True 0" }, ready);
             Assert.Equal(0, coins.GetCoins());
             Assert.True(coins.IsReady());
         }

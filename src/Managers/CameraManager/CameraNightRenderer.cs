@@ -80,7 +80,7 @@ namespace Game.Managers.CameraManager
                     _lightCamera.targetTexture = _renderTexture;
                     _previousWidth = Screen.width;
                     _previousHeight = Screen.height;
-                    _nightEffect.MaskTexture.value = _renderTexture;
+                    if (_nightEffect != null) _nightEffect.MaskTexture.value = _renderTexture;
                 }
 
                 if (_previousWidth != Screen.width || _previousHeight != Screen.height)
@@ -93,7 +93,7 @@ namespace Game.Managers.CameraManager
                     _lightCamera.targetTexture = _renderTexture;
                     _previousWidth = Screen.width;
                     _previousHeight = Screen.height;
-                    _nightEffect.MaskTexture.value = _renderTexture;
+                    if (_nightEffect != null) _nightEffect.MaskTexture.value = _renderTexture;
                 }
 
                 _lightCamera.transform.position = _mainCamera.transform.position;

@@ -77,9 +77,9 @@ namespace Game.Managers.CoinsManager
         }
         void OnCoinsUpdated(NetworkMessage obj)
         {
-            SetReady(true);
             var content = (CoinsUpdated)obj.Content;
             _coins = content.Coins;
+            SetReady(true);
             _signalBus.Fire<CoinsUpdatedSignal>(new CoinsUpdatedSignal()
             {
                 Coins = _coins
