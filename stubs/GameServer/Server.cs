@@ -210,8 +210,8 @@ namespace GameServer
                         _team = _nextId++;
                         await Send(MessageType.TeamAdded, new TeamEntry { Id = _team, Name = ((TeamCreate)message.Content).Name });
                         await Send(MessageType.TeamChanged, new TeamChanged { TeamId = _team, IsAdmin = true });
-                        _members[_team] = new List<TeamEntry> { new TeamEntry { Id = _player, Name = "Player" } };
-                        await Send(MessageType.TeamMemberAdded, _members[_team][0]);
+                        Members().Add(new TeamEntry { Id = _player, Name = "Player" });
+                        await Send(MessageType.TeamMemberAdded, Members()[^1]);
                         break;
                     case MessageType.TeamJoin:
                         _team = target;
