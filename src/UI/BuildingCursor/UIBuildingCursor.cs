@@ -17,14 +17,14 @@ namespace Game.UI.BuildingCursor
 		public Button ButtonClose;
 		public Button ButtonBuild;
 		public Button ButtonBuildAndEnable;
-		private MainCamera _interfaceCamera;
+		private MainCamera _mainCamera;
 		private RectTransform _rectTransform;
 		private RectTransform _canvas;
 
 		[Inject]
-		public void Construct(MainCamera interfaceCamera)
+		public void Construct(MainCamera mainCamera)
 		{
-			_interfaceCamera = interfaceCamera;
+			_mainCamera = mainCamera;
 			// Positions are computed against the parent's size, so the cursor's parent serves as
 			// its canvas.
 			_canvas = transform.parent.GetComponent<RectTransform>();
@@ -34,7 +34,7 @@ namespace Game.UI.BuildingCursor
 		public void UpdatePosition(Vector2 position)
 		{
 			// Only x and y are passed in, so z is 0 when the point is projected.
-			Vector2 viewportPosition = _interfaceCamera.GetView().WorldToViewportPoint(position);
+			Vector2 viewportPosition = _mainCamera.GetView().WorldToViewportPoint(position);
 			Vector2 size = new Vector2(viewportPosition.x * _canvas.sizeDelta.x - _canvas.sizeDelta.x * 0.5f, viewportPosition.y * _canvas.sizeDelta.y - _canvas.sizeDelta.y * 0.5f);
 			_rectTransform.anchoredPosition = size;
 		}
