@@ -13,15 +13,15 @@ namespace Game.Systems.LocalizationSystem
 		[Inject]
 		public void Construct(LocalizationSystem localizationSystem)
 		{
-			var comptLegacy = GetComponent<Text>();
-			if (comptLegacy != null)
+			var legacyText = GetComponent<Text>();
+			if (legacyText != null)
 			{
-				comptLegacy.text = localizationSystem._(comptLegacy.text);
+				legacyText.text = localizationSystem._(legacyText.text);
 			}
-			var compt = GetComponent<TextMeshProUGUI>();
-			if (compt != null)
+			var textMeshPro = GetComponent<TextMeshProUGUI>();
+			if (textMeshPro != null)
 			{
-				compt.text = localizationSystem._(compt.text);
+				textMeshPro.text = localizationSystem._(textMeshPro.text);
 			}
 		}
 	}
