@@ -243,16 +243,16 @@ namespace Game.Managers.ConnectionManager {
       }
 
       var is_everything_done = false;
-      var fot_stopwatches = new List<int>();
-      // Polled once per frame. A request still pending after 3000 ms is put in fot_stopwatches and
+      var timed_out_requests = new List<int>();
+      // Polled once per frame. A request still pending after 3000 ms is put in timed_out_requests and
       // treated as finished. On the pass that finds a request done or timed out, its stopwatch
       // stops and ping is set once; the IsRunning check prevents overwriting. Errors and timeouts
       // get long.MaxValue.
       while (!is_everything_done) {
         is_everything_done = true;
         for (var i = 0; i < origin_servers.Count; i++) {
-          if (!web_requests[i].isDone && !fot_stopwatches.Contains(i)) {
-            if (!web_requests[i].isDone && stopwatches[i].IsRunning && stopwatches[i].ElapsedMilliseconds > 3000) fot_stopwatches.Add(i);
+          if (!web_requests[i].isDone && !timed_out_requests.Contains(i)) {
+            if (!web_requests[i].isDone && stopwatches[i].IsRunning && stopwatches[i].ElapsedMilliseconds > 3000) timed_out_requests.Add(i);
 
             is_everything_done = false;
             continue;
@@ -260,7 +260,7 @@ namespace Game.Managers.ConnectionManager {
 
           if (stopwatches[i].IsRunning) {
             stopwatches[i].Stop();
-            origin_servers[i].Ping = web_requests[i].isHttpError || web_requests[i].isNetworkError || fot_stopwatches.Contains(i)
+            origin_servers[i].Ping = web_requests[i].isHttpError || web_requests[i].isNetworkError || timed_out_requests.Contains(i)
                                        ? long.MaxValue
                                        : stopwatches[i].ElapsedMilliseconds;
           }
