@@ -42,8 +42,7 @@ namespace Game.Managers.CameraManager
 
         public float GetValue()
         {
-            var nightEffect = _nightEffect;
-            return nightEffect?.NightValue.value ?? 0f;
+            return _nightEffect?.NightValue.value ?? 0f;
         }
 
         public void SetValue(float value)

@@ -48,7 +48,7 @@ namespace Game.UI.Badges
 			if (_target != null)
 			{
 				Vector3 healthPosition = ((_target as Health.IHealthPositionProvider)?.GetHealthPosition()) ?? _target.GetTransform().position - Vector3.up * 0.5f;
-				Vector2 viewportPosition = (Vector2)_mainCamera.GetView().WorldToViewportPoint(healthPosition);
+				Vector2 viewportPosition = _mainCamera.GetView().WorldToViewportPoint(healthPosition);
 				Vector2 size = new Vector2(viewportPosition.x * _canvas.sizeDelta.x - _canvas.sizeDelta.x * 0.5f, viewportPosition.y * _canvas.sizeDelta.y - _canvas.sizeDelta.y * 0.5f);
 				// Sits 40 canvas units below the projected point; for example, a projected (100,
 				// 200) places the row at (100, 160).

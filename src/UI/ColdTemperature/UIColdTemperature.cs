@@ -65,7 +65,7 @@ namespace Game.UI.ColdTemperature
 
 		private void Update()
 		{
-			if (_canvasGroup != null && _canvasGroup?.alpha > 0)
+			if (_canvasGroup != null && _canvasGroup.alpha > 0)
 			{
 				// The fill is 1 minus a hundredth of the absolute temperature, clamped to 0.15..1.
 				// For example, -40 gives 0.6, and -90 gives 0.1, which is clamped to 0.15.

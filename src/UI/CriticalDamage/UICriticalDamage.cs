@@ -44,7 +44,7 @@ namespace Game.UI.CriticalDamage
 
 		public void SetRelativePosition(Vector3 worldPosition)
 		{
-			Vector2 viewportPosition = (Vector2)_mainCamera.GetView().WorldToViewportPoint(worldPosition);
+			Vector2 viewportPosition = _mainCamera.GetView().WorldToViewportPoint(worldPosition);
 			// Converts viewport coordinates (0 to 1) into offsets from the canvas centre. On a
 			// 1920 by 1080 canvas, viewport (0.5, 0.5) gives (0, 0) and (1, 1) gives (960, 540).
 			Vector2 size = new Vector2(viewportPosition.x * _canvas.sizeDelta.x - _canvas.sizeDelta.x * 0.5f, viewportPosition.y * _canvas.sizeDelta.y - _canvas.sizeDelta.y * 0.5f);
