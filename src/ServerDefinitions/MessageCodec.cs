@@ -69,20 +69,20 @@ namespace ServerDefinitions
     {
         private readonly Dictionary<MessageType, MessageParser> _parsers = new Dictionary<MessageType, MessageParser>()
         {
-            { MessageType.PackedMessage, global::PackedMessage.Parser },
-            { MessageType.Authorized, global::Authorized.Parser },
-            { MessageType.LoggedOut, global::LoggedOut.Parser },
-            { MessageType.PlayerSpawn, global::PlayerSpawn.Parser },
-            { MessageType.PlayerDespawn, global::PlayerDespawn.Parser },
-            { MessageType.ChatMessage, global::ChatMessage.Parser },
-            { MessageType.ChatMessageInput, global::ChatMessageInput.Parser },
-            { MessageType.TeamChatMessageInput, global::TeamChatMessageInput.Parser },
-            { MessageType.InputCheatMessage, global::InputCheatMessage.Parser },
-            { MessageType.CoinsUpdated, global::CoinsUpdated.Parser },
-            { MessageType.ReplicateChildAdded, global::ReplicateChildAdded.Parser },
-            { MessageType.ReplicateChildRemoved, global::ReplicateChildRemoved.Parser },
-            { MessageType.BorderControllerComponentRepl, global::BorderControllerComponentRepl.Parser },
-            { MessageType.RPCCriticalDamage, global::RPCCriticalDamage.Parser },
+            { MessageType.PackedMessage, PackedMessage.Parser },
+            { MessageType.Authorized, Authorized.Parser },
+            { MessageType.LoggedOut, LoggedOut.Parser },
+            { MessageType.PlayerSpawn, PlayerSpawn.Parser },
+            { MessageType.PlayerDespawn, PlayerDespawn.Parser },
+            { MessageType.ChatMessage, ChatMessage.Parser },
+            { MessageType.ChatMessageInput, ChatMessageInput.Parser },
+            { MessageType.TeamChatMessageInput, TeamChatMessageInput.Parser },
+            { MessageType.InputCheatMessage, InputCheatMessage.Parser },
+            { MessageType.CoinsUpdated, CoinsUpdated.Parser },
+            { MessageType.ReplicateChildAdded, ReplicateChildAdded.Parser },
+            { MessageType.ReplicateChildRemoved, ReplicateChildRemoved.Parser },
+            { MessageType.BorderControllerComponentRepl, BorderControllerComponentRepl.Parser },
+            { MessageType.RPCCriticalDamage, RPCCriticalDamage.Parser },
             { MessageType.TeamCreate, TeamCreate.Parser },
             { MessageType.TeamJoin, TeamTarget.Parser },
             { MessageType.TeamLeave, TeamTarget.Parser },
@@ -91,12 +91,12 @@ namespace ServerDefinitions
             { MessageType.TeamDecline, TeamTarget.Parser },
             { MessageType.TeamAdded, TeamEntry.Parser },
             { MessageType.TeamRemoved, TeamTarget.Parser },
-            { MessageType.TeamJoinStatus, global::TeamJoinStatus.Parser },
+            { MessageType.TeamJoinStatus, TeamJoinStatus.Parser },
             { MessageType.TeamMemberAdded, TeamEntry.Parser },
             { MessageType.TeamMemberRemoved, TeamTarget.Parser },
             { MessageType.TeamJoinRequestAdded, TeamEntry.Parser },
             { MessageType.TeamJoinRequestRemoved, TeamTarget.Parser },
-            { MessageType.TeamChanged, global::TeamChanged.Parser }
+            { MessageType.TeamChanged, TeamChanged.Parser }
         };
 
         public byte[] Encode(MessageType type, IMessage content, MemoryStream memoryStream, CodedOutputStream codedOutputStream)

@@ -103,7 +103,7 @@ namespace Game.Managers.TeamManager
 
         private void OnTeamJoinStatus(NetworkMessage message)
         {
-            var status = (global::TeamJoinStatus)message.Content;
+            var status = (TeamJoinStatus)message.Content;
             _signalBus.Fire(new SetJoinStatusSignal() { Id = status.Id, Status = status.Status });
         }
 
@@ -131,7 +131,7 @@ namespace Game.Managers.TeamManager
 
         private void OnTeamChanged(NetworkMessage message)
         {
-            var changed = (global::TeamChanged)message.Content;
+            var changed = (TeamChanged)message.Content;
             _teamId = changed.TeamId;
             _isAdmin = changed.IsAdmin;
             if (_teamId == 0) _signalBus.Fire(new ClearJoinRequestsSignal());
