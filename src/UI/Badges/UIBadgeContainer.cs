@@ -49,10 +49,10 @@ namespace Game.UI.Badges
 			{
 				Vector3 healthPosition = ((_target as Health.IHealthPositionProvider)?.GetHealthPosition()) ?? _target.GetTransform().position - Vector3.up * 0.5f;
 				Vector2 viewportPosition = _mainCamera.GetView().WorldToViewportPoint(healthPosition);
-				Vector2 size = new Vector2(viewportPosition.x * _canvas.sizeDelta.x - _canvas.sizeDelta.x * 0.5f, viewportPosition.y * _canvas.sizeDelta.y - _canvas.sizeDelta.y * 0.5f);
+				Vector2 canvasPosition = new Vector2(viewportPosition.x * _canvas.sizeDelta.x - _canvas.sizeDelta.x * 0.5f, viewportPosition.y * _canvas.sizeDelta.y - _canvas.sizeDelta.y * 0.5f);
 				// Sits 40 canvas units below the projected point; for example, a projected (100,
 				// 200) places the row at (100, 160).
-				_rectTransform.anchoredPosition = size + Vector2.down * 40;
+				_rectTransform.anchoredPosition = canvasPosition + Vector2.down * 40;
 			}
 		}
 

@@ -35,8 +35,8 @@ namespace Game.UI.BuildingCursor
 		{
 			// Only x and y are passed in, so z is 0 when the point is projected.
 			Vector2 viewportPosition = _mainCamera.GetView().WorldToViewportPoint(position);
-			Vector2 size = new Vector2(viewportPosition.x * _canvas.sizeDelta.x - _canvas.sizeDelta.x * 0.5f, viewportPosition.y * _canvas.sizeDelta.y - _canvas.sizeDelta.y * 0.5f);
-			_rectTransform.anchoredPosition = size;
+			Vector2 canvasPosition = new Vector2(viewportPosition.x * _canvas.sizeDelta.x - _canvas.sizeDelta.x * 0.5f, viewportPosition.y * _canvas.sizeDelta.y - _canvas.sizeDelta.y * 0.5f);
+			_rectTransform.anchoredPosition = canvasPosition;
 		}
 
 		public void Hide()

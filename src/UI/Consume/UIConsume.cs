@@ -63,8 +63,8 @@ namespace Game.UI.Consume
 				// half a unit below its transform.
 				Vector3 healthPosition = ((_target as Health.IHealthPositionProvider)?.GetHealthPosition()) ?? _target.GetTransform().position - Vector3.up * 0.5f;
 				Vector2 viewportPosition = _mainCamera.GetView().WorldToViewportPoint(healthPosition);
-				Vector2 size = new Vector2(viewportPosition.x * _canvas.sizeDelta.x - _canvas.sizeDelta.x * 0.5f, viewportPosition.y * _canvas.sizeDelta.y - _canvas.sizeDelta.y * 0.5f);
-				_rectTransform.anchoredPosition = size;
+				Vector2 canvasPosition = new Vector2(viewportPosition.x * _canvas.sizeDelta.x - _canvas.sizeDelta.x * 0.5f, viewportPosition.y * _canvas.sizeDelta.y - _canvas.sizeDelta.y * 0.5f);
+				_rectTransform.anchoredPosition = canvasPosition;
 			}
 		}
 

@@ -47,8 +47,8 @@ namespace Game.UI.CriticalDamage
 			Vector2 viewportPosition = _mainCamera.GetView().WorldToViewportPoint(worldPosition);
 			// Converts viewport coordinates (0 to 1) into offsets from the canvas centre. On a
 			// 1920 by 1080 canvas, viewport (0.5, 0.5) gives (0, 0) and (1, 1) gives (960, 540).
-			Vector2 size = new Vector2(viewportPosition.x * _canvas.sizeDelta.x - _canvas.sizeDelta.x * 0.5f, viewportPosition.y * _canvas.sizeDelta.y - _canvas.sizeDelta.y * 0.5f);
-			_rectTransform.anchoredPosition = size;
+			Vector2 canvasPosition = new Vector2(viewportPosition.x * _canvas.sizeDelta.x - _canvas.sizeDelta.x * 0.5f, viewportPosition.y * _canvas.sizeDelta.y - _canvas.sizeDelta.y * 0.5f);
+			_rectTransform.anchoredPosition = canvasPosition;
 		}
 
 		public void Reinitialize(string message, Vector3 worldPosition)
